@@ -1,0 +1,56 @@
+namespace Core.Helpers
+{
+	using System;
+	using System.Security.AccessControl;
+	using System.Security.Principal;
+
+	using Microsoft.Win32;
+
+	using LogManager;
+
+	public static class OldTlcHelper
+	{
+		private const string TLS_CLIENT_REGYSTRY_FOLDER = @"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client";
+
+		private const string DISABLED_BY_DEFaULT_REGISRTY_KEY = @"DisabledByDefault";
+
+		private const Int32 DISABLED_BY_DEFAULT_VALUE = 0;
+
+		public static void SetOldTlc(ILogger logger = null)
+		{
+			try
+			{
+				logger?.Info("TLS 1.2 Add");
+
+				using (var localMachineRegistry = Registry.LocalMachine)
+				{
+					using (var tlc12Registry = localMachineRegistry.CreateSubKey(TLS_CLIENT_REGYSTRY_FOLDER))
+					{
+						tlc12Registry.SetValue(DISABLED_BY_DEFaULT_REGISRTY_KEY, DISABLED_BY_DEFAULT_VALUE, RegistryValueKind.DWord);
+
+						var security = new RegistrySecurity();
+						var identity = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)) as NTAccount;
+						security.AddAccessRule(
+							new RegistryAccessRule(
+								identity.ToString(),
+								RegistryRights.FullControl,
+								InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
+								PropagationFlags.None,
+								AccessControlType.Allow));
+
+						tlc12Registry.SetAccessControl(security);
+
+						tlc12Registry.Flush();
+					}
+
+					localMachineRegistry.Flush();
+				}
+			}
+			catch (Exception exception)
+			{
+				logger?.Error(exception, "TLS 1.2 Add");
+			}
+		}
+	}
+
+}

@@ -1,0 +1,117 @@
+using ConfigManager;
+using ConfigManager.Helpers;
+using Sentry;
+using Serilog;
+using Serilog.Events;
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace LogManager
+{
+    public class Logger : ILogger
+    {
+        private const string ProjectPropertyName = "project";
+        private const string SourcePropertyName = "source";
+        private const string ReleasePropertyName = "release";
+        private const string ReleaseTypePropertyName = "release_type";
+        private const string ModuleNamePropertyName = "module_name";
+        private const string EtiquetteServerPropertyName = "Etiquette.server";
+        private const string EtiquetteTokenPropertyName = "Etiquette.token";
+        private const string EtiquetteMachineTokenPropertyName = "Etiquette.machine_token";
+
+        private readonly string ModuleName;
+        
+        public Logger(string moduleName)
+        {
+            ModuleName = moduleName;
+        }
+
+        public void Info(string message)
+        {
+            using(Serilog.Core.Logger logger = GetSerilogLogger())
+            {
+                logger.Information(message);
+            }                                   
+        }
+
+        public void Warning(string message)
+        {
+            using(Serilog.Core.Logger logger = GetSerilogLogger())
+            {
+                logger.Warning(message);
+            }            
+        }
+
+        public void Error(string message)
+        {
+            using(Serilog.Core.Logger logger = GetSerilogLogger())
+            {
+                logger.Error(message);
+            }                        
+        }
+
+        public void Error(Exception ex, string message)
+        {
+            using(Serilog.Core.Logger logger = GetSerilogLogger())
+            {
+                logger.Error(ex, message);
+            }
+        }
+
+
+        private Serilog.Core.Logger GetSerilogLogger()
+        {
+            string processName = Process.GetCurrentProcess().ProcessName;
+
+            LoggerConfiguration loggerConfiguration = new LoggerConfiguration()
+                .WriteTo.File(Path.Combine(PathHelper.ServiceLogsFolderPath, $"{DateTime.Now:dd-MM-yyyy}_{processName}.log"),
+                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}");
+
+            if (ConfigStorage.PluginConfig?.IsEnabledExtendedLogging == true)
+            {
+                try
+                {
+                    loggerConfiguration = loggerConfiguration
+                        .Enrich.WithProperty(ProjectPropertyName, "iiko-etiquette")
+                        .Enrich.WithProperty(SourcePropertyName, processName)
+                        .Enrich.WithProperty(ReleasePropertyName, "1.1.0.472147652")
+                        .Enrich.WithProperty(ReleaseTypePropertyName, "dev")
+                        .Enrich.WithProperty(ModuleNamePropertyName, ModuleName)
+                        .Enrich.WithProperty(EtiquetteServerPropertyName, ConfigStorage.EtiquetteConfig?.Server, destructureObjects: false)
+                        .Enrich.WithProperty(EtiquetteTokenPropertyName, ConfigStorage.EtiquetteConfig?.Token, destructureObjects: false)
+                        .Enrich.WithProperty(EtiquetteMachineTokenPropertyName, ConfigStorage.EtiquetteConfig?.MachineToken, destructureObjects: false)
+                        .WriteTo.Http(
+                            requestUri: "https://logs.example",
+                            batchPostingLimit: 1000
+                        ).WriteTo.Sentry(o =>
+                        {
+                            o.Dsn = "https://00000000000000000000000000000000@sentry.example/1";
+                            o.SendDefaultPii = true;
+                            o.StackTraceMode = StackTraceMode.Enhanced;
+                            o.Environment = "dev";
+                            o.Release = "1.1.0.472147652";
+                            o.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Error;
+                            o.MinimumEventLevel = Serilog.Events.LogEventLevel.Error;
+
+                            o.DefaultTags.Add(ProjectPropertyName, "iiko-etiquette");
+                            o.DefaultTags.Add(SourcePropertyName, processName);
+                            o.DefaultTags.Add(ReleasePropertyName, "1.1.0.472147652");
+                            o.DefaultTags.Add(ReleaseTypePropertyName, "dev");
+                            o.DefaultTags.Add(ModuleNamePropertyName, ModuleName);
+                            o.DefaultTags.Add(EtiquetteServerPropertyName, ConfigStorage.EtiquetteConfig?.Server);
+                            o.DefaultTags.Add(EtiquetteTokenPropertyName, ConfigStorage.EtiquetteConfig?.Token);
+                            o.DefaultTags.Add(EtiquetteMachineTokenPropertyName, ConfigStorage.EtiquetteConfig?.MachineToken);
+                        });
+                }
+                catch (UriFormatException)
+                {
+                    // ignore
+                }
+                
+            }
+
+            return loggerConfiguration.CreateLogger();
+        }        
+    }
+}
