@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using ConfigManager;
+using ConfigManager.Helpers;
+using ConfigManager.Models;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Backend.Tests
+{
+    public class ConfigManagerTests : IDisposable
+    {
+        public ConfigManagerTests()
+        {
+            ConfigStorage.PluginConfig = new PluginConfig { UpdateServer = "http://127.0.0.1:8000", IikoPluginsFolderPath = "Plugins" };
+            ConfigStorage.EtiquetteConfig = new EtiquetteConfig { Token = "token", Server = "server", MachineToken = "machine" };
+        }
+
+        public void Dispose()
+        {
+            ConfigStorage.PluginConfig = new PluginConfig();
+            ConfigStorage.EtiquetteConfig = new EtiquetteConfig();
+        }
+
+        [Fact]
+        public void ServiceConfigIsSavedAndLoadedBack()
+        {
+            SaveHelper.SaveServiceConfig();
+            ConfigStorage.PluginConfig = null;
+            ConfigStorage.EtiquetteConfig = null;
+
+            PluginConfigLoader.Load();
+            EtiquetteConfigLoader.Load();
+
+            Assert.Equal("http://127.0.0.1:8000", ConfigStorage.PluginConfig.UpdateServer);
+            Assert.Equal("Plugins", ConfigStorage.PluginConfig.IikoPluginsFolderPath);
+            Assert.Equal("token", ConfigStorage.EtiquetteConfig.Token);
+            Assert.Equal("machine", ConfigStorage.EtiquetteConfig.MachineToken);
+
+            File.Delete(PathHelper.ServiceConfigFilePath);
+            Assert.Throws<Exception>(() => PluginConfigLoader.Load());
+            Assert.Throws<Exception>(() => EtiquetteConfigLoader.Load());
+        }
+    }
+}
