@@ -3,6 +3,7 @@ using System.IO;
 using ConfigManager;
 using ConfigManager.Helpers;
 using ConfigManager.Models;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -41,6 +42,18 @@ namespace Backend.Tests
             File.Delete(PathHelper.ServiceConfigFilePath);
             Assert.Throws<Exception>(() => PluginConfigLoader.Load());
             Assert.Throws<Exception>(() => EtiquetteConfigLoader.Load());
+        }
+
+        [Fact]
+        public void PluginConfigIsSavedIntoThePluginFolder()
+        {
+            Directory.CreateDirectory(Path.Combine("C:/Program Files/iiko/iikoRMS/Front.Net/Plugins", PathHelper.PLUGIN_FOLDER_NAME));
+
+            SaveHelper.SavePluginConfig();
+
+            var config = JObject.Parse(File.ReadAllText(PathHelper.PluginConfigFilePath));
+            Assert.Equal("http://127.0.0.1:8000", (string)config["update_server"]);
+            Assert.Equal("token", (string)config["etiquette_token"]);
         }
     }
 }

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using ConfigManager.Models;
+using Core;
 using Core.Extensions;
 using Core.Helpers;
 using Core.Registry;
@@ -133,6 +136,46 @@ namespace Backend.Tests
             Assert.True(copy.IsEnabledExtendedLogging);
             Assert.Equal(string.Empty, ((object)null).ToJson());
             Assert.Equal(new Uri("http://127.0.0.1:8000/"), new Uri("http://127.0.0.1:8000/iiko-etiquette/plugin/dev/version").GetBaseUri());
+        }
+
+        [Fact]
+        public void CommandRunsThroughCmd()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+            CMD.Run($"echo ran > '{path}'");
+
+            Assert.Equal("ran\n", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void ServiceIsInstalledThenUninstalledWithInstallUtil()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            var path = Path.Combine(folder, "Etiquette Updater.exe");
+
+            CMD.RunInstallService(path);
+            CMD.RunUninstallService(path);
+
+            Assert.Equal($"Install {path}\nUninstall {path}\n", File.ReadAllText(Path.Combine(folder, "Etiquette Updater.InstallLog")));
+        }
+
+        [Fact]
+        public void FrontRunsOnlyWhileItsProcessRuns()
+        {
+            Assert.False(IikoHelper.IsFrontRun);
+            var front = Process.Start(new ProcessStartInfo("iiko-front") { UseShellExecute = false, WorkingDirectory = Path.GetTempPath() });
+            try
+            {
+                for (var wait = 0; wait < 100 && !IikoHelper.IsFrontRun; wait++) Thread.Sleep(100);
+                Assert.True(IikoHelper.IsFrontRun);
+            }
+            finally
+            {
+                front.Kill();
+                front.WaitForExit();
+            }
+            Assert.False(IikoHelper.IsFrontRun);
         }
     }
 }
