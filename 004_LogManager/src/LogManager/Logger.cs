@@ -66,7 +66,7 @@ namespace LogManager
 
             LoggerConfiguration loggerConfiguration = new LoggerConfiguration()
                 .WriteTo.File(Path.Combine(PathHelper.ServiceLogsFolderPath, $"{DateTime.Now:dd-MM-yyyy}_{processName}.log"),
-                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}");
+                outputTemplate: "{Timestamp:yyyy-MM-dd HH:mm:ss.fff zzz} [{Level:u3}] {Message:lj}{NewLine}{Exception}", shared: true);
 
             if (ConfigStorage.PluginConfig?.IsEnabledExtendedLogging == true)
             {
