@@ -13,7 +13,7 @@ namespace Backend.Tests
         {
             var id = Guid.NewGuid();
             var runs = 0;
-            using (var worker = new Worker("tests", 50, new Logger("tests")))
+            using (var worker = new Worker("tests", 100, new Logger("tests")))
             {
                 worker.Action = logger =>
                 {
@@ -27,7 +27,7 @@ namespace Backend.Tests
             Thread.Sleep(200);
             var stopped = runs;
             Thread.Sleep(300);
-            Assert.InRange(stopped, 3, 20);
+            Assert.InRange(stopped, 3, 15);
             Assert.Equal(stopped, runs);
             Assert.Contains($"[ERR] tick {id}", LogManagerTests.TodayLog());
         }
