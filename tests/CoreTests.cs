@@ -73,9 +73,10 @@ namespace Backend.Tests
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
-            CMD.Run($"echo ran > '{path}'");
+            CMD.Run($"seq 100000 && echo ran > '{path}'");
 
             Assert.Equal("ran\n", File.ReadAllText(path));
+            Assert.Throws<Exception>(() => CMD.Run("false"));
         }
 
         [Fact]

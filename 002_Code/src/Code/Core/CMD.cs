@@ -27,9 +27,16 @@ namespace Core
 
 			using (var process = Process.Start(processStartInfo))
 			{
+				process.BeginOutputReadLine();
+				process.BeginErrorReadLine();
 				process.StandardInput.WriteLine(command);
 				process.StandardInput.WriteLine(EXIT_COMMAND);
-				process.WaitForExit(2 * 60 * 1000);
+				if (!process.WaitForExit(2 * 60 * 1000))
+				{
+					process.Kill();
+					throw new TimeoutException($"Команда не завершилась за 2 минуты: `{command}`");
+				}
+				if (process.ExitCode != 0) throw new Exception($"Команда завершилась с кодом {process.ExitCode}: `{command}`");
 				process.Close();
 			}
 		}
