@@ -53,6 +53,9 @@ namespace Backend.Tests
 
             ServedFiles["/iiko-etiquette/plugin/dev/version"] = " {} \n";
             Assert.Throws<Exception>(() => WebHelper.GetLastPluginVersion(Server));
+
+            ServedFiles.Remove("/iiko-etiquette/plugin/dev/version");
+            Assert.Throws<Exception>(() => WebHelper.GetLastPluginVersion(Server));
         }
 
         [Fact]
@@ -64,6 +67,7 @@ namespace Backend.Tests
             WebHelper.DownloadWebFile(WebHelper.GetUrlPluginReleaseZip(Server, "1.2.3"), savePath);
 
             Assert.Equal("PK release 1.2.3", File.ReadAllText(savePath));
+            Assert.Throws<Exception>(() => WebHelper.DownloadWebFile(WebHelper.GetUrlPluginReleaseZip(Server, "9.9.9"), savePath));
         }
 
         [Fact]

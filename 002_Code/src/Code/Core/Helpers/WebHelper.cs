@@ -21,7 +21,7 @@ namespace Core.Helpers
 			if (actualVersionResponse.ErrorException != null) throw actualVersionResponse.ErrorException;
 			
 			var result = Regex.Replace(actualVersionResponse.Content, @"(([\s{}])*)", string.Empty);
-			if (string.IsNullOrWhiteSpace(result))
+			if (!actualVersionResponse.IsSuccessful || string.IsNullOrWhiteSpace(result))
 			{
 				throw new Exception($"Неудалось прочитать файл по пути: `{uri?.AbsoluteUri}`");
 			}
@@ -50,7 +50,9 @@ namespace Core.Helpers
 					}
 				};
 
-				client.DownloadData(request);
+				var response = client.Execute(request);
+				if (response.ErrorException != null) throw response.ErrorException;
+				if (!response.IsSuccessful) throw new Exception($"Неудалось скачать файл по пути: `{url.AbsoluteUri}`");
 			}
 		}
 
