@@ -54,6 +54,10 @@ namespace Backend.Tests
             var config = JObject.Parse(File.ReadAllText(PathHelper.PluginConfigFilePath));
             Assert.Equal("http://127.0.0.1:8000", (string)config["update_server"]);
             Assert.Equal("token", (string)config["etiquette_token"]);
+
+            ConfigStorage.PluginConfig.IikoPluginsFolderPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), PathHelper.PLUGIN_FOLDER_NAME)).Parent.FullName;
+            SaveHelper.SavePluginConfig();
+            Assert.True(File.Exists(Path.Combine(ConfigStorage.PluginConfig.IikoPluginsFolderPath, PathHelper.PLUGIN_FOLDER_NAME, PathHelper.CONFIG_FILE_NAME)));
         }
     }
 }
