@@ -28,12 +28,12 @@ namespace Core.Helpers
 					{
 						tlc12Registry.SetValue(DISABLED_BY_DEFaULT_REGISRTY_KEY, DISABLED_BY_DEFAULT_VALUE, RegistryValueKind.DWord);
 
-						var security = new RegistrySecurity();
+						var security = tlc12Registry.GetAccessControl();
 						var identity = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)) as NTAccount;
 						security.AddAccessRule(
 							new RegistryAccessRule(
 								identity.ToString(),
-								RegistryRights.FullControl,
+								RegistryRights.ReadKey,
 								InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
 								PropagationFlags.None,
 								AccessControlType.Allow));
