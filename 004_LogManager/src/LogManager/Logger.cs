@@ -17,8 +17,6 @@ namespace LogManager
         private const string ReleaseTypePropertyName = "release_type";
         private const string ModuleNamePropertyName = "module_name";
         private const string EtiquetteServerPropertyName = "Etiquette.server";
-        private const string EtiquetteTokenPropertyName = "Etiquette.token";
-        private const string EtiquetteMachineTokenPropertyName = "Etiquette.machine_token";
 
         private readonly string ModuleName;
         
@@ -79,8 +77,6 @@ namespace LogManager
                         .Enrich.WithProperty(ReleaseTypePropertyName, "dev")
                         .Enrich.WithProperty(ModuleNamePropertyName, ModuleName)
                         .Enrich.WithProperty(EtiquetteServerPropertyName, ConfigStorage.EtiquetteConfig?.Server, destructureObjects: false)
-                        .Enrich.WithProperty(EtiquetteTokenPropertyName, ConfigStorage.EtiquetteConfig?.Token, destructureObjects: false)
-                        .Enrich.WithProperty(EtiquetteMachineTokenPropertyName, ConfigStorage.EtiquetteConfig?.MachineToken, destructureObjects: false)
                         .WriteTo.Http(
                             requestUri: "https://logs.example",
                             batchPostingLimit: 1000
@@ -100,8 +96,6 @@ namespace LogManager
                             o.DefaultTags.Add(ReleaseTypePropertyName, "dev");
                             o.DefaultTags.Add(ModuleNamePropertyName, ModuleName);
                             o.DefaultTags.Add(EtiquetteServerPropertyName, ConfigStorage.EtiquetteConfig?.Server);
-                            o.DefaultTags.Add(EtiquetteTokenPropertyName, ConfigStorage.EtiquetteConfig?.Token);
-                            o.DefaultTags.Add(EtiquetteMachineTokenPropertyName, ConfigStorage.EtiquetteConfig?.MachineToken);
                         });
                 }
                 catch (UriFormatException)
