@@ -52,7 +52,7 @@ namespace Core.Helpers
 
 				var response = client.Execute(request);
 				if (response.ErrorException != null) throw response.ErrorException;
-				if (!response.IsSuccessful) throw new Exception($"Неудалось скачать файл по пути: `{url.AbsoluteUri}`");
+				if (!response.IsSuccessful) throw new Exception($"Не удалось скачать файл по пути: `{url.AbsoluteUri}`");
 			}
 		}
 
