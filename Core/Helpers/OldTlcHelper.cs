@@ -10,9 +10,9 @@ namespace Core.Helpers
 
 	public static class OldTlcHelper
 	{
-		private const string TLS_CLIENT_REGYSTRY_FOLDER = @"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client";
+		private const string TLS_CLIENT_REGISTRY_FOLDER = @"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client";
 
-		private const string DISABLED_BY_DEFaULT_REGISRTY_KEY = @"DisabledByDefault";
+		private const string DISABLED_BY_DEFAULT_REGISTRY_KEY = @"DisabledByDefault";
 
 		private const Int32 DISABLED_BY_DEFAULT_VALUE = 0;
 
@@ -24,11 +24,11 @@ namespace Core.Helpers
 
 				using (var localMachineRegistry = Registry.LocalMachine)
 				{
-					using (var tlc12Registry = localMachineRegistry.CreateSubKey(TLS_CLIENT_REGYSTRY_FOLDER))
+					using (var tls12Registry = localMachineRegistry.CreateSubKey(TLS_CLIENT_REGISTRY_FOLDER))
 					{
-						tlc12Registry.SetValue(DISABLED_BY_DEFaULT_REGISRTY_KEY, DISABLED_BY_DEFAULT_VALUE, RegistryValueKind.DWord);
+						tls12Registry.SetValue(DISABLED_BY_DEFAULT_REGISTRY_KEY, DISABLED_BY_DEFAULT_VALUE, RegistryValueKind.DWord);
 
-						var security = tlc12Registry.GetAccessControl();
+						var security = tls12Registry.GetAccessControl();
 						var identity = new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)) as NTAccount;
 						security.AddAccessRule(
 							new RegistryAccessRule(
@@ -38,9 +38,9 @@ namespace Core.Helpers
 								PropagationFlags.None,
 								AccessControlType.Allow));
 
-						tlc12Registry.SetAccessControl(security);
+						tls12Registry.SetAccessControl(security);
 
-						tlc12Registry.Flush();
+						tls12Registry.Flush();
 					}
 
 					localMachineRegistry.Flush();
