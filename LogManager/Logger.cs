@@ -71,29 +71,29 @@ namespace LogManager
                 try
                 {
                     loggerConfiguration = loggerConfiguration
-                        .Enrich.WithProperty(ProjectPropertyName, "iiko-etiquette")
+                        .Enrich.WithProperty(ProjectPropertyName, BuildInfo.ProjectName)
                         .Enrich.WithProperty(SourcePropertyName, processName)
-                        .Enrich.WithProperty(ReleasePropertyName, "1.1.0.472147652")
-                        .Enrich.WithProperty(ReleaseTypePropertyName, "dev")
+                        .Enrich.WithProperty(ReleasePropertyName, BuildInfo.ReleaseVersion)
+                        .Enrich.WithProperty(ReleaseTypePropertyName, BuildInfo.ReleaseType)
                         .Enrich.WithProperty(ModuleNamePropertyName, ModuleName)
                         .Enrich.WithProperty(EtiquetteServerPropertyName, ConfigStorage.EtiquetteConfig?.Server, destructureObjects: false)
                         .WriteTo.Http(
-                            requestUri: "https://logs.example",
+                            requestUri: BuildInfo.ElkUrl,
                             batchPostingLimit: 1000
                         ).WriteTo.Sentry(o =>
                         {
                             o.Dsn = "https://00000000000000000000000000000000@sentry.example/1";
                             o.SendDefaultPii = true;
                             o.StackTraceMode = StackTraceMode.Enhanced;
-                            o.Environment = "dev";
-                            o.Release = "1.1.0.472147652";
+                            o.Environment = BuildInfo.ReleaseType;
+                            o.Release = BuildInfo.ReleaseVersion;
                             o.MinimumBreadcrumbLevel = Serilog.Events.LogEventLevel.Error;
                             o.MinimumEventLevel = Serilog.Events.LogEventLevel.Error;
 
-                            o.DefaultTags.Add(ProjectPropertyName, "iiko-etiquette");
+                            o.DefaultTags.Add(ProjectPropertyName, BuildInfo.ProjectName);
                             o.DefaultTags.Add(SourcePropertyName, processName);
-                            o.DefaultTags.Add(ReleasePropertyName, "1.1.0.472147652");
-                            o.DefaultTags.Add(ReleaseTypePropertyName, "dev");
+                            o.DefaultTags.Add(ReleasePropertyName, BuildInfo.ReleaseVersion);
+                            o.DefaultTags.Add(ReleaseTypePropertyName, BuildInfo.ReleaseType);
                             o.DefaultTags.Add(ModuleNamePropertyName, ModuleName);
                             o.DefaultTags.Add(EtiquetteServerPropertyName, ConfigStorage.EtiquetteConfig?.Server);
                         });
