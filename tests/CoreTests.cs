@@ -8,7 +8,7 @@ using Core.Extensions;
 using Core.Helpers;
 using Core.Registry;
 using LogManager;
-using RegistryInstalled = Microsoft.Win32.Registry;
+using Win32Registry = Microsoft.Win32.Registry;
 using Xunit;
 
 namespace Backend.Tests
@@ -24,7 +24,7 @@ namespace Backend.Tests
             Assert.Equal("1.2.3", Registry.Current.ReadRegistryValue("tests_version", "none"));
             Assert.Equal(7, Registry.Current.ReadRegistryValue("tests_count", (object)0));
             Assert.Equal("none", Registry.Current.ReadRegistryValue("tests_missing", "none"));
-            using (var key = RegistryInstalled.LocalMachine.OpenSubKey(@"SOFTWARE\EtiquettePluginVersionControl"))
+            using (var key = Win32Registry.LocalMachine.OpenSubKey(@"SOFTWARE\EtiquettePluginVersionControl"))
             {
                 Assert.Equal("1.2.3", key.GetValue("tests_version"));
             }
@@ -35,7 +35,7 @@ namespace Backend.Tests
         {
             PriorityRunHelper.SetPriority("EtiquetteTestsService");
 
-            using (var key = RegistryInstalled.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\EtiquetteTestsService"))
+            using (var key = Win32Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\EtiquetteTestsService"))
             {
                 Assert.Equal("Event Log", key.GetValue("Group"));
             }
@@ -46,7 +46,7 @@ namespace Backend.Tests
         {
             OldTlcHelper.SetOldTlc(new Logger("tests"));
 
-            using (var key = RegistryInstalled.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client"))
+            using (var key = Win32Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\SecurityProviders\SCHANNEL\Protocols\TLS 1.2\Client"))
             {
                 Assert.Equal(0, key.GetValue("DisabledByDefault"));
             }

@@ -1,12 +1,10 @@
-using System;
-
 namespace Core.Registry
 {
 	using System;
 	using global::Core.Extensions;
 
 	// ReSharper disable once InconsistentNaming
-	using RegistryInstalled = Microsoft.Win32.Registry;
+	using Win32Registry = Microsoft.Win32.Registry;
 
 	public class Registry : IRegistry
 	{
@@ -22,7 +20,7 @@ namespace Core.Registry
 		public object ReadRegistryValue(string key, object value)
 		{
 			object result;
-			using (var localMachineRegistry = RegistryInstalled.LocalMachine)
+			using (var localMachineRegistry = Win32Registry.LocalMachine)
 			{
 				using (var versionRegistry = localMachineRegistry.CreateSubKey(REGISTRY_VERSION_CONTROL_PATH))
 				{
@@ -43,7 +41,7 @@ namespace Core.Registry
 
 		public void WriteRegistryValue(string key, object value, Microsoft.Win32.RegistryValueKind kind)
 		{
-			using (var localMachineRegistry = RegistryInstalled.LocalMachine)
+			using (var localMachineRegistry = Win32Registry.LocalMachine)
 			{
 				using (var versionRegistry = localMachineRegistry.CreateSubKey(REGISTRY_VERSION_CONTROL_PATH))
 				{
