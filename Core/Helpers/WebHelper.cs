@@ -17,11 +17,11 @@ namespace Core.Helpers
 			var client = new RestClient(uri.GetBaseUri());
 			var request = new RestRequest(uri.AbsolutePath, Method.GET);
 
-			var actualVersionResponse = client.Execute(request);
-			if (actualVersionResponse.ErrorException != null) throw actualVersionResponse.ErrorException;
+			var response = client.Execute(request);
+			if (response.ErrorException != null) throw response.ErrorException;
 			
-			var result = Regex.Replace(actualVersionResponse.Content, @"(([\s{}])*)", string.Empty);
-			if (!actualVersionResponse.IsSuccessful || string.IsNullOrWhiteSpace(result))
+			var result = Regex.Replace(response.Content, @"(([\s{}])*)", string.Empty);
+			if (!response.IsSuccessful || string.IsNullOrWhiteSpace(result))
 			{
 				throw new Exception($"Неудалось прочитать файл по пути: `{uri?.AbsoluteUri}`");
 			}
