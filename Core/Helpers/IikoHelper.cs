@@ -12,7 +12,7 @@ namespace Core.Helpers
 		{
 			get
 			{
-				return Process.GetProcesses().ToList().Any(i => i.ProcessName.Contains(IIKO_FRONT_PROCESS_NAME));
+				return Process.GetProcesses().Any(i => i.ProcessName.Contains(IIKO_FRONT_PROCESS_NAME));
 			}
 		}
 	}
